@@ -1,4 +1,3 @@
-// Example host: loads SignalHorn as the plugin loader does, then runs one frame for each line of standard input.
 using System;
 using BepInEx;
 using SignalHorn;

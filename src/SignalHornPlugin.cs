@@ -33,11 +33,11 @@ namespace SignalHorn
             Logger.LogInfo($"[SignalHorn] {PluginName} {PluginVersion} успешно загружен!");
         }
 
-        private IEnumerator RegisterRpcDelayed()
+        private IEnumerator RegisterRpcDelayed(ZRoutedRpc registered = null)
         {
             // ZRoutedRpc.instance is null until the game's networking starts, so this waits one
-            // frame at a time and registers only once it exists.
-            while (ZRoutedRpc.instance == null)
+            // frame at a time and registers on each new instance.
+            while (ZRoutedRpc.instance == null || ZRoutedRpc.instance == registered)
             {
                 yield return null;
             }
@@ -46,6 +46,7 @@ namespace SignalHorn
             // not registered it do not play the horn.
             ZRoutedRpc.instance.Register<Vector3>("RPC_SignalHorn_PlaySound", new Action<long, Vector3>(RPC_PlaySound));
             Logger.LogInfo("[SignalHorn] Сетевой RPC успешно зарегистрирован!");
+            StartCoroutine(RegisterRpcDelayed(ZRoutedRpc.instance));
         }
 
         private static void RPC_PlaySound(long sender, Vector3 position)
@@ -70,10 +71,10 @@ namespace SignalHorn
             // There is no local player in menus or while loading, so the key does nothing then.
             if (Player.m_localPlayer == null) return;
 
-            // Воспроизводим локально сразу
-            PlayHornAtPosition(Player.m_localPlayer.transform.position);
+            // Без сети воспроизводим локально сразу
+            if (ZRoutedRpc.instance == null) PlayHornAtPosition(Player.m_localPlayer.transform.position);
 
-            // Отправляем сетевой вызов всем игрокам в мире (включая хоста)
+            // Отправляем сетевой вызов всем игрокам в мире (включая хоста и себя)
             if (ZRoutedRpc.instance != null)
             {
                 ZRoutedRpc.instance.InvokeRoutedRPC(
@@ -132,6 +133,7 @@ namespace SignalHorn
                         // The object is kept for the clip's length plus a one second margin, so a
                         // 3 s clip is removed after 4 s.
                         Destroy(audioObj, clip.length + 1.0f);
+                        Destroy(clip, clip.length + 1.0f);
                     }
                 }
             }

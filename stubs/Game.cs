@@ -1,4 +1,4 @@
-// Stand-in for the game's player and routed RPC: calls going out are printed, not sent.
+// Stand-in for the game's player and routed RPC: calls going out are printed, and those to everybody come back.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,10 +17,12 @@ public class ZRoutedRpc
 
     public void Register<T>(string name, Action<long, T> handler) => handlers[name] = (sender, parameter) => handler(sender, (T)parameter);
 
-    public void InvokeRoutedRPC(long target, string name, params object[] parameters) =>
-        Console.WriteLine($"RPC {name} to {(target == Everybody ? "Everybody" : target)}: {string.Join(", ", parameters)}");
+    public void InvokeRoutedRPC(long target, string name, params object[] parameters)
+    {
+        Console.WriteLine($"RPC {name} to {target}: {string.Join(", ", parameters)}");
+        if (target == Everybody) Receive(1, name, parameters[0]);
+    }
 
-    // For the host: a call from another player arrives.
     public void Receive(long sender, string name, object parameter)
     {
         if (handlers.TryGetValue(name, out var handler)) handler(sender, parameter);

@@ -65,7 +65,6 @@ namespace UnityEngine
             if (routine.MoveNext()) coroutines.Add(routine);
         }
 
-        // The host calls this once a frame, with the key pressed in that frame.
         public static void RunFrame(KeyCode key = KeyCode.None)
         {
             pressed = key;

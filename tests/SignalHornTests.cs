@@ -48,6 +48,8 @@ public class SignalHornTests
         ZRoutedRpc.instance = null;
         Start();
         Assert.DoesNotContain("RPC", Frame());
+        ZRoutedRpc.instance = new ZRoutedRpc();
+        Frame();
         ZRoutedRpc rpc = ZRoutedRpc.instance = new ZRoutedRpc();
         Assert.Contains("RPC", Frame());
         rpc.Receive(7, "RPC_SignalHorn_PlaySound", new Vector3(5, 0, -5));
@@ -65,7 +67,8 @@ public class SignalHornTests
         Assert.DoesNotContain("Play", nothing);
         Spawn();
         string played = Frame(KeyCode.H);
-        Assert.Contains("RPC RPC_SignalHorn_PlaySound to Everybody: (1, 2, 3)", played);
+        Assert.Contains("RPC RPC_SignalHorn_PlaySound to 0: (1, 2, 3)", played);
+        Assert.Equal(played.Split("RPC_").Length, played.Split("Play ").Length);
         Assert.Contains("Play horn.wav (0.5 s) at (1, 2, 3): volume 1, spatialBlend 1, Linear, 10-150 m", played);
         Assert.Contains("Destroy SignalHornAudioSource after 1.5 s", played);
     }
