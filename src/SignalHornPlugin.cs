@@ -2,7 +2,6 @@ using BepInEx;
 using HarmonyLib;
 using UnityEngine;
 using UnityEngine.Networking;
-using System;
 using System.Collections;
 using System.IO;
 
@@ -44,7 +43,7 @@ namespace SignalHorn
             
             // This name must match the string passed to InvokeRoutedRPC exactly; peers that have
             // not registered it do not play the horn.
-            ZRoutedRpc.instance.Register<Vector3>("RPC_SignalHorn_PlaySound", new Action<long, Vector3>(RPC_PlaySound));
+            ZRoutedRpc.instance.Register<Vector3>("RPC_SignalHorn_PlaySound", RPC_PlaySound);
             Logger.LogInfo("[SignalHorn] Сетевой RPC успешно зарегистрирован!");
             StartCoroutine(RegisterRpcDelayed(ZRoutedRpc.instance));
         }
